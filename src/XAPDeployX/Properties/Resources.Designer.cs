@@ -36,5 +36,35 @@ namespace XAPDeployX.Properties {
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
+
+        internal static string None {
+            get {
+                return ResourceManager.GetString("None", resourceCulture);
+            }
+        }
+
+        internal static string Unknown {
+            get {
+                return ResourceManager.GetString("Unknown", resourceCulture);
+            }
+        }
+
+        internal static string Download_failed_error {
+            get {
+                return ResourceManager.GetString("Download_failed_error", resourceCulture);
+            }
+        }
+
+        internal static string Clean_up_temp_files_p1 {
+            get {
+                return ResourceManager.GetString("Clean_up_temp_files_p1", resourceCulture);
+            }
+        }
+
+        internal static string Clean_up_temp_files_p2 {
+            get {
+                return ResourceManager.GetString("Clean_up_temp_files_p2", resourceCulture);
+            }
+        }
     }
 }

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+
+namespace App.Archive
+{
+    /// <summary>
+    /// A little-endian record of a fixed size, filled value by value and then written out.
+    /// </summary>
+    sealed class EndOfCentralDirectory
+    {
+        private readonly byte[] buffer;
+        private int length;
+
+        public EndOfCentralDirectory(int size)
+        {
+            this.buffer = new byte[size];
+        }
+
+        internal void ji(uint value)
+        {
+            this.jj((ushort)value);
+            this.jj((ushort)(value >> 16));
+        }
+
+        internal void jj(ushort value)
+        {
+            this.buffer[this.length++] = (byte)value;
+            this.buffer[this.length++] = (byte)(value >> 8);
+        }
+
+        internal void jk(Stream stream)
+        {
+            stream.Write(this.buffer, 0, this.buffer.Length);
+        }
+    }
+}

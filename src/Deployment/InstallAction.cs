@@ -1,0 +1,6 @@
+namespace App.Deployment {
+    internal enum InstallAction {
+        Update,
+        Reinstall
+    }
+}

@@ -1,0 +1,6 @@
+namespace App.Packaging {
+    internal enum DeviceSourceType {
+        DeviceInstance,
+        Platform
+    }
+}
