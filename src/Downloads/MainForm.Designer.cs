@@ -117,6 +117,7 @@ namespace App.Downloads
             this.btnRefresh.TabIndex = 2;
             this.btnRefresh.Text = "&Refresh";
             this.btnRefresh.UseVisualStyleBackColor = true;
+            this.btnRefresh.Click += new System.EventHandler(this.btnRefresh_Click);
             // 
             // cmbDevPlatform
             // 

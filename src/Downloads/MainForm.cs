@@ -43,7 +43,7 @@ namespace App.Downloads
                     tTimer.Enabled = false;
                     if (Arguments != null && Arguments.Length > 0)
                         if (Arguments[0].StartsWith("-openwith="))
-                            DownloadPackage(Arguments[0].Substring(8));
+                            DownloadPackage(Arguments[0].Substring("-openwith=".Length));
                 };
         }
 
@@ -339,7 +339,7 @@ namespace App.Downloads
                     psi.UseShellExecute = true;
                     psi.WorkingDirectory = Environment.CurrentDirectory;
                     psi.FileName = Application.ExecutablePath;
-                    psi.Arguments = (int)btnAssociate.Tag == 0 ? "/CreateAssociation" : "/DeleteAssociation";
+                    psi.Arguments = (int)btnAssociate.Tag == 0 ? "-" : "\"\"";
                     psi.Verb = "runas";
                     try
                     {
@@ -354,6 +354,11 @@ namespace App.Downloads
             {
                 CheckAssociation();
             }
+        }
+
+        private void btnRefresh_Click(object sender, EventArgs e)
+        {
+            LoadDevicesAndPlatforms();
         }
 
         private void btnHideOutput_Click(object sender, EventArgs e)
