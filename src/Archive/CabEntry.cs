@@ -78,7 +78,8 @@ namespace App.Archive
             long next = stream.Position + skipped;
 
             stream.Position = offset + 26;
-            stream.Position += reader.ReadUInt16() + reader.ReadUInt16();
+            int header = 30 + reader.ReadUInt16() + reader.ReadUInt16();
+            stream.Position = offset + header;
             entry.data = reader.ReadBytes((int)packedSize);
             stream.Position = next;
             return entry;
