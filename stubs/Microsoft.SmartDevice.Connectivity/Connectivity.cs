@@ -113,8 +113,6 @@ namespace Microsoft.SmartDevice.Connectivity
 
         public RemoteApplication GetApplication(Guid productId)
         {
-            if (!this.IsApplicationInstalled(productId))
-                throw new FileNotFoundException("The application is not installed.", this.PackagePath(productId));
             return new RemoteApplication(this.PackagePath(productId));
         }
 
