@@ -53,6 +53,32 @@ namespace App.Tests
         }
 
         [Fact]
+        public void DirectoryIsAddedWholeAndExtractedToDisk()
+        {
+            string source = Path.Combine(Folder, "source");
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "readme.txt"), "top");
+            File.WriteAllText(Path.Combine(source, "sub", "page.xslt"), "inner");
+            string path = Path.Combine(Folder, "made.zip");
+            var archive = new ZipArchive(path, FileAccess.ReadWrite);
+            archive.AddDirectory(source, "content");
+            archive.Save();
+
+            string target = Path.Combine(Folder, "target");
+            new ZipArchive(path).ExtractEntries("content", target);
+            Assert.Equal("top", File.ReadAllText(Path.Combine(target, "readme.txt")));
+            Assert.Equal("inner", File.ReadAllText(Path.Combine(target, "sub", "page.xslt")));
+        }
+
+        [Fact]
+        public void ResponseReadsOnlyTheBytesReceived()
+        {
+            byte[] message = { 0x10, 0x51, 7, 0, 1, 4, 0, 1, 0, 0, 0 };
+            Assert.Equal(1u, ((ResultResponse)Response.Parse(message, message.Length)).ResultCode);
+            Assert.Null(Response.Parse(message, 2));
+        }
+
+        [Fact]
         public void PackageWithoutManifestHasNoValuesAndTheFallbackIcon()
         {
             string path = WritePackage("plain.xap", null);

@@ -227,13 +227,19 @@ namespace App.Archive
             foreach (CabEntry file in this.EnumerateEntries(dirPath, SearchOption.AllDirectories))
             {
                 string name = GetRelativePath(file.Name, dirPath);
-                file.io(Path.Combine(pathTo, name));
+                string target = Path.Combine(pathTo, name);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                using (Stream s = file.ig())
+                using (Stream f = new FileStream(target, FileMode.Create))
+                {
+                    CabEntry.iq(s, f);
+                }
             }
         }
 
         public void AddDirectory(string dirPath, string pathTo)
         {
-            foreach (string eFiles in Directory.GetFiles(dirPath, "*.xslt", SearchOption.AllDirectories))
+            foreach (string eFiles in Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories))
             {
                 string name = GetRelativePath(eFiles, dirPath);
                 this.AddFile(eFiles, Path.Combine(pathTo, name));

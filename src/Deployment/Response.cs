@@ -10,8 +10,9 @@ namespace App.Deployment {
         }
 
         internal static Response Parse(byte[] data, int count) {
-            if (data == null || data[0] != Start || data.Length < 0x2 || data.Length < count)
+            if (data == null || count < 0x2 || data.Length < count || data[0] != Start)
                 return null;
+            Array.Resize(ref data, count);
             try {
                 switch (data[1]) {
                     case AppDeploy:
