@@ -50,6 +50,10 @@ namespace App.Tests
                 devices.Items.Clear();
                 Find<Button>(form, "btnRefresh").PerformClick();
                 Assert.Equal(new[] { "Windows Phone Emulator", "Windows Phone Device" }, devices.Items.Cast<object>().Select(d => d.ToString()));
+
+                File.WriteAllText(Path.Combine(Folder, "Datastore.xml"), "<Datastore/>");
+                Find<Button>(form, "btnRefresh").PerformClick();
+                Assert.Empty(devices.Items);
             }
         }
 

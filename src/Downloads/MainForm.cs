@@ -111,7 +111,8 @@ namespace App.Downloads
                 foreach (DeviceInfo dDevice in dDevices)
                     cmbDevPlatform.Items.Add(dDevice);
                 
-                cmbDevPlatform.SelectedIndex = 0;
+                if (cmbDevPlatform.Items.Count > 0)
+                    cmbDevPlatform.SelectedIndex = 0;
             }
             finally
             {
@@ -143,7 +144,7 @@ namespace App.Downloads
                 using (BackgroundWorker bwParseInfo = new BackgroundWorker())
                 {
                     bwParseInfo.DoWork += new DoWorkEventHandler(this.bwParseInfo_DoWork);
-                    bwParseInfo.RunWorkerAsync();
+                    bwParseInfo.RunWorkerAsync(txtPath.Text);
                 }
             }
         }
@@ -285,6 +286,7 @@ namespace App.Downloads
             RegistryKey regKey = Registry.ClassesRoot.OpenSubKey(".xap");
             if (regKey != null)
             {
+                regKey.Close();
                 btnAssociate.Text = "Remove &Association";
                 btnAssociate.Tag = 1;
             }
@@ -408,7 +410,7 @@ namespace App.Downloads
         private void bwParseInfo_DoWork
               (object sender, DoWorkEventArgs e)
         {
-            XAPAppCrackXML(txtPath.Text,
+            XAPAppCrackXML((String)e.Argument,
                     new Action<String, String, String>
                         (InformationParsed));
         }
@@ -430,7 +432,7 @@ namespace App.Downloads
 
         private void async_OutputUpdated(string s)
         {
-            _OutputBuffer.Append(s);
+            lock (_OutputBuffer) _OutputBuffer.Append(s);
 
             cbxOutput.Invoke
                 (new Action<StringBuilder>
@@ -439,7 +441,7 @@ namespace App.Downloads
 
         private void async_Finished()
         {
-            --_BackgroundWorkerCount;
+            System.Threading.Interlocked.Decrement(ref _BackgroundWorkerCount);
 
             Action EnableDeployButton = null;
             if (_BackgroundWorkerCount >= 1) return;
