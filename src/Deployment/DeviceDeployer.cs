@@ -34,6 +34,7 @@ namespace App.Deployment {
 
                     string tempPath = Path.GetTempFileName();
                     Program.FilesToDelete.Add(tempPath);
+                    using (source)
                     using (var target = new FileStream(tempPath, FileMode.Create)) {
                         source.CopyTo(target);
                     }
