@@ -35,7 +35,7 @@ namespace App.Archive
 
         public DateTime LastWriteTime { get; set; }
 
-        internal static CabEntry ix(ZipArchive archive)
+        internal static CabEntry ReadFromCatalog(ZipArchive archive)
         {
             Stream stream = archive.ArchiveStream;
             BinaryReader reader = new BinaryReader(stream, Encoding.UTF8, true);
@@ -85,62 +85,62 @@ namespace App.Archive
             return entry;
         }
 
-        internal Stream ig()
+        internal Stream OpenRead()
         {
             Stream raw = new MemoryStream(this.data, false);
             return this.method == Deflated ? new DeflateStream(raw, CompressionMode.Decompress) : raw;
         }
 
-        internal Stream ie()
+        internal Stream OpenWrite()
         {
             return new EntryStream(this);
         }
 
-        internal StreamReader ik()
+        internal StreamReader OpenTextReader()
         {
-            return new StreamReader(this.ig());
+            return new StreamReader(this.OpenRead());
         }
 
-        internal TextWriter ij()
+        internal TextWriter CreateTextWriter()
         {
-            return new StreamWriter(this.ie());
+            return new StreamWriter(this.OpenWrite());
         }
 
-        internal string il()
+        internal string ReadText()
         {
-            using (StreamReader reader = this.ik())
+            using (StreamReader reader = this.OpenTextReader())
                 return reader.ReadToEnd();
         }
 
-        internal void im(string text)
+        internal void WriteText(string text)
         {
-            using (TextWriter writer = this.ij())
+            using (TextWriter writer = this.CreateTextWriter())
                 writer.Write(text);
         }
 
-        internal void ih(string text)
+        internal void SetText(string text)
         {
-            this.im(text);
+            this.WriteText(text);
         }
 
-        internal void ii()
+        internal void Remove()
         {
             this.archive.Entries.Remove(this.Name);
         }
 
-        internal void io(string name)
+        internal void Rename(string name)
         {
-            this.ii();
+            this.Remove();
             this.Name = name;
             this.archive.Entries[name] = this;
         }
 
-        internal static void iq(Stream source, Stream target)
+        internal static void CopyStream(Stream source, Stream target)
         {
             source.CopyTo(target);
         }
 
-        internal void iu(Stream stream)
+        internal void WriteLocalEntry(Stream stream)
         {
             this.offset = stream.Position;
             byte[] name = Encoding.UTF8.GetBytes(this.Name);
@@ -153,7 +153,7 @@ namespace App.Archive
             stream.Write(this.data, 0, this.data.Length);
         }
 
-        internal void iw(Stream stream)
+        internal void WriteCatalogRecord(Stream stream)
         {
             byte[] name = Encoding.UTF8.GetBytes(this.Name);
             EndOfCentralDirectory record = new EndOfCentralDirectory(46);

@@ -95,7 +95,7 @@ namespace App.Archive
 
         public Stream OpenEntry(string path)
         {
-            return this.Entries[path].ig();
+            return this.Entries[path].OpenRead();
         }
 
         public Stream OpenWrite(string path)
@@ -105,7 +105,7 @@ namespace App.Archive
             {
                 file = new CabEntry(this, path);
             }
-            return file.ie();
+            return file.OpenWrite();
         }
 
         public bool IsReadOnly
@@ -159,7 +159,7 @@ namespace App.Archive
 
                 foreach (CabEntry file in this.Entries.Values)
                 {
-                    file.iu(this.ArchiveStream);
+                    file.WriteLocalEntry(this.ArchiveStream);
                 }
 
                 this.EWriteCatalog(this.ArchiveStream);
@@ -181,7 +181,7 @@ namespace App.Archive
 
         public void SetEntryText(string path, string value)
         {
-            this.Entries[path].ih(value);
+            this.Entries[path].SetText(value);
         }
 
         public bool Remove(string path)
@@ -190,13 +190,13 @@ namespace App.Archive
             if (!this.Entries.TryGetValue(path, out file))
                 return false;
 
-            file.ii();
+            file.Remove();
             return true;
         }
 
         public void Rename(string path, string pathTo)
         {
-            this.Entries[path].io(pathTo);
+            this.Entries[path].Rename(pathTo);
         }
 
         public void AddFile(string sourceLocal, string pathTo)
@@ -204,7 +204,7 @@ namespace App.Archive
             using (Stream s = new FileStream(sourceLocal, FileMode.Open, System.IO.FileAccess.Read, FileShare.Read | FileShare.Write | FileShare.Delete))
             using (Stream f = this.OpenWrite(pathTo))
             {
-                CabEntry.iq(s, f);
+                CabEntry.CopyStream(s, f);
             }
 
             this[pathTo].LastWriteTime = System.IO.File.GetLastWriteTime(sourceLocal);
@@ -216,7 +216,7 @@ namespace App.Archive
             List<CabEntry> eFiles = new List<CabEntry>(this.EnumerateEntries(dirPath, SearchOption.AllDirectories));
             foreach (CabEntry file in eFiles)
             {
-                file.ii();
+                file.Remove();
                 count++;
             }
             return count;
@@ -229,10 +229,10 @@ namespace App.Archive
                 string name = GetRelativePath(file.Name, dirPath);
                 string target = Path.Combine(pathTo, name);
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                using (Stream s = file.ig())
+                using (Stream s = file.OpenRead())
                 using (Stream f = new FileStream(target, FileMode.Create))
                 {
-                    CabEntry.iq(s, f);
+                    CabEntry.CopyStream(s, f);
                 }
             }
         }
@@ -248,7 +248,7 @@ namespace App.Archive
 
         public StreamReader OpenTextReader(string path)
         {
-            return this.Entries[path].ik();
+            return this.Entries[path].OpenTextReader();
         }
 
         public TextWriter CreateTextWriter(string path)
@@ -258,12 +258,12 @@ namespace App.Archive
             {
                 file = new CabEntry(this, path);
             }
-            return file.ij();
+            return file.CreateTextWriter();
         }
 
         public string ReadText(string path)
         {
-            return this.Entries[path].il();
+            return this.Entries[path].ReadText();
         }
 
         public void WriteText(string path, string text)
@@ -273,7 +273,7 @@ namespace App.Archive
             {
                 file = new CabEntry(this, path);
             }
-            file.im(text);
+            file.WriteText(text);
         }
 
         public override string ToString()
@@ -308,7 +308,7 @@ namespace App.Archive
             CabEntry entry;
             do
             {
-                entry = CabEntry.ix(this);
+                entry = CabEntry.ReadFromCatalog(this);
             }
             while (entry != null);
         }
@@ -318,7 +318,7 @@ namespace App.Archive
             long posIni = stream.Position;
             foreach (CabEntry file in this.Entries.Values)
             {
-                file.iw(stream);
+                file.WriteCatalogRecord(stream);
             }
             long posFin = stream.Position;
             EndOfCentralDirectory wz = new EndOfCentralDirectory(22);

@@ -18,13 +18,13 @@ namespace App.Deployment {
                     Stream source = null;
                     CabEntry entry = new ZipArchive(file, FileAccess.Read).Files.FirstOrDefault(e => e.Name.Equals(ReadManifestValue(path), StringComparison.InvariantCultureIgnoreCase));
                     if (entry != null) {
-                        source = entry.ig();
+                        source = entry.OpenRead();
                     }
 
                     if (source == null) {
                         entry = new ZipArchive(file, FileAccess.Read).Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase));
                         if (entry != null) {
-                            source = entry.ig();
+                            source = entry.OpenRead();
                         }
                     }
 
@@ -62,7 +62,7 @@ namespace App.Deployment {
             try {
                 using (var file = new FileStream(path, FileMode.Open, FileAccess.Read)) {
                     var archive = new ZipArchive(file, FileAccess.Read);
-                    using (Stream manifest = archive.Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase)).ig()) {
+                    using (Stream manifest = archive.Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase)).OpenRead()) {
                         var document = new XPathDocument(XmlReader.Create(manifest, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
                         return document.CreateNavigator().SelectSingleNode("/Deployment/App/Tokens").Value;
                     }
@@ -76,7 +76,7 @@ namespace App.Deployment {
             try {
                 using (var file = new FileStream(path, FileMode.Open, FileAccess.Read)) {
                     var archive = new ZipArchive(file, FileAccess.Read);
-                    using (Stream manifest = archive.Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase)).ig()) {
+                    using (Stream manifest = archive.Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase)).OpenRead()) {
                         var document = new XPathDocument(XmlReader.Create(manifest, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
                         return document.CreateNavigator().SelectSingleNode("/Deployment/App").GetAttribute(attributeName, string.Empty);
                     }
@@ -90,7 +90,7 @@ namespace App.Deployment {
             try {
                 using (var file = new FileStream(path, FileMode.Open, FileAccess.Read)) {
                     var archive = new ZipArchive(file, FileAccess.Read);
-                    using (Stream manifest = archive.Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase)).ig()) {
+                    using (Stream manifest = archive.Files.FirstOrDefault(e => e.Name.Equals("WMAppManifest.xml", StringComparison.InvariantCultureIgnoreCase)).OpenRead()) {
                         var document = new XPathDocument(XmlReader.Create(manifest, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }));
                         return new Guid(document.CreateNavigator().SelectSingleNode("/Deployment/App").GetAttribute("ProductID", string.Empty));
                     }
