@@ -12,7 +12,7 @@ namespace App.Archive
     {
         private const uint CatalogSignature = 0x02014b50;
         private const uint HeaderSignature = 0x04034b50;
-        private const uint EndSignature = 0x06054b50;
+        internal const uint EndSignature = 0x06054b50;
         private const ushort Deflated = 8;
         private const ushort Utf8Names = 0x800;
 
@@ -145,10 +145,10 @@ namespace App.Archive
             this.offset = stream.Position;
             byte[] name = Encoding.UTF8.GetBytes(this.Name);
             EndOfCentralDirectory header = new EndOfCentralDirectory(30);
-            header.ji(HeaderSignature);
+            header.WriteUInt32(HeaderSignature);
             this.WriteFields(header, name.Length);
-            header.jj((ushort)0);
-            header.jk(stream);
+            header.WriteUInt16(0);
+            header.WriteTo(stream);
             stream.Write(name, 0, name.Length);
             stream.Write(this.data, 0, this.data.Length);
         }
@@ -157,30 +157,30 @@ namespace App.Archive
         {
             byte[] name = Encoding.UTF8.GetBytes(this.Name);
             EndOfCentralDirectory record = new EndOfCentralDirectory(46);
-            record.ji(CatalogSignature);
-            record.jj((ushort)20);
+            record.WriteUInt32(CatalogSignature);
+            record.WriteUInt16(20);
             this.WriteFields(record, name.Length);
-            record.jj((ushort)0);
-            record.jj((ushort)0);
-            record.jj((ushort)0);
-            record.jj((ushort)0);
-            record.ji(0);
-            record.ji((uint)this.offset);
-            record.jk(stream);
+            record.WriteUInt16(0);
+            record.WriteUInt16(0);
+            record.WriteUInt16(0);
+            record.WriteUInt16(0);
+            record.WriteUInt32(0);
+            record.WriteUInt32((uint)this.offset);
+            record.WriteTo(stream);
             stream.Write(name, 0, name.Length);
         }
 
         private void WriteFields(EndOfCentralDirectory record, int nameLength)
         {
             DateTime time = this.LastWriteTime.Year < 1980 ? new DateTime(1980, 1, 1) : this.LastWriteTime;
-            record.jj((ushort)20);
-            record.jj(Utf8Names);
-            record.jj(this.method);
-            record.ji((uint)((time.Year - 1980) << 25 | time.Month << 21 | time.Day << 16 | time.Hour << 11 | time.Minute << 5 | time.Second / 2));
-            record.ji(this.crc);
-            record.ji((uint)this.data.Length);
-            record.ji(this.size);
-            record.jj((ushort)nameLength);
+            record.WriteUInt16(20);
+            record.WriteUInt16(Utf8Names);
+            record.WriteUInt16(this.method);
+            record.WriteUInt32((uint)((time.Year - 1980) << 25 | time.Month << 21 | time.Day << 16 | time.Hour << 11 | time.Minute << 5 | time.Second / 2));
+            record.WriteUInt32(this.crc);
+            record.WriteUInt32((uint)this.data.Length);
+            record.WriteUInt32(this.size);
+            record.WriteUInt16((ushort)nameLength);
         }
 
         private static DateTime FromDosTime(uint value)

@@ -16,19 +16,19 @@ namespace App.Archive
             this.buffer = new byte[size];
         }
 
-        internal void ji(uint value)
+        internal void WriteUInt32(uint value)
         {
-            this.jj((ushort)value);
-            this.jj((ushort)(value >> 16));
+            this.WriteUInt16((ushort)value);
+            this.WriteUInt16((ushort)(value >> 16));
         }
 
-        internal void jj(ushort value)
+        internal void WriteUInt16(ushort value)
         {
             this.buffer[this.length++] = (byte)value;
             this.buffer[this.length++] = (byte)(value >> 8);
         }
 
-        internal void jk(Stream stream)
+        internal void WriteTo(Stream stream)
         {
             stream.Write(this.buffer, 0, this.buffer.Length);
         }

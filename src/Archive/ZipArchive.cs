@@ -33,7 +33,7 @@ namespace App.Archive
             }
             if (this.ArchiveStream != null)
             {
-                this.EReadCatalog(this.ArchiveStream);
+                this.ReadCatalog(this.ArchiveStream);
             }
         }
 
@@ -48,7 +48,7 @@ namespace App.Archive
                 {
                     throw new Exception("[~rS6xHlGn1odt53oe4KB$@Y!jCf2tSqS|xGS)&*scxKCvyF!)-Sil6C!rtL4xGv#Sb)SDRLlK77#di#LnPrD2AA)=Qng&*FEFhu+2&Ogpv%yE@#tgFfnVH@pK+C7@Y+DGvqtu2rknz]");
                 }
-                this.EReadCatalog(stream);
+                this.ReadCatalog(stream);
             }
             else if ((access & FileAccess.Write) != 0)
             {
@@ -162,7 +162,7 @@ namespace App.Archive
                     file.WriteLocalEntry(this.ArchiveStream);
                 }
 
-                this.EWriteCatalog(this.ArchiveStream);
+                this.WriteCatalog(this.ArchiveStream);
             }
             this.ArchiveStream.Close();
         }
@@ -303,7 +303,7 @@ namespace App.Archive
             return str;
         }
 
-        private void EReadCatalog(Stream stream)
+        private void ReadCatalog(Stream stream)
         {
             CabEntry entry;
             do
@@ -313,7 +313,7 @@ namespace App.Archive
             while (entry != null);
         }
 
-        private void EWriteCatalog(Stream stream)
+        private void WriteCatalog(Stream stream)
         {
             long posIni = stream.Position;
             foreach (CabEntry file in this.Entries.Values)
@@ -321,16 +321,16 @@ namespace App.Archive
                 file.WriteCatalogRecord(stream);
             }
             long posFin = stream.Position;
-            EndOfCentralDirectory wz = new EndOfCentralDirectory(22);
-            wz.ji(0x06054b50);
-            wz.jj((ushort)0);
-            wz.jj((ushort)0);
-            wz.jj((ushort)this.Entries.Count);
-            wz.jj((ushort)this.Entries.Count);
-            wz.ji((uint)(posFin - posIni));
-            wz.ji((uint)posIni);
-            wz.jj((ushort)0);
-            wz.jk(stream);
+            EndOfCentralDirectory endRecord = new EndOfCentralDirectory(22);
+            endRecord.WriteUInt32(CabEntry.EndSignature);
+            endRecord.WriteUInt16(0);
+            endRecord.WriteUInt16(0);
+            endRecord.WriteUInt16((ushort)this.Entries.Count);
+            endRecord.WriteUInt16((ushort)this.Entries.Count);
+            endRecord.WriteUInt32((uint)(posFin - posIni));
+            endRecord.WriteUInt32((uint)posIni);
+            endRecord.WriteUInt16(0);
+            endRecord.WriteTo(stream);
         }
     }
 }
