@@ -239,10 +239,10 @@ namespace App.Archive
 
         public void AddDirectory(string dirPath, string pathTo)
         {
-            foreach (string eFiles in Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories))
+            foreach (string sourceFile in Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories))
             {
-                string name = GetRelativePath(eFiles, dirPath);
-                this.AddFile(eFiles, Path.Combine(pathTo, name));
+                string name = GetRelativePath(sourceFile, dirPath);
+                this.AddFile(sourceFile, Path.Combine(pathTo, name));
             }
         }
 
