@@ -156,9 +156,7 @@ namespace App.Downloads
 
         private void XAPAppCrackXML(String txtPath, Action<String, String, String> callback)
         {
-            Action<String, String, String> action = callback;
-            
-            if (action == null) throw new ArgumentNullException("Callback was null");
+            if (callback == null) throw new ArgumentNullException("Callback was null");
             
             if (!File.Exists(txtPath)) return;
 
@@ -181,11 +179,11 @@ namespace App.Downloads
                         DeviceDeployer.ReadManifestAttribute(txtPath, "Version"),
                         DeviceDeployer.ReadManifestAttribute(txtPath, "Publisher"));
 
-                action(strReturnedAuthStr, strDetails, DeviceDeployer.ExtractSetupToTemp(txtPath));
+                callback(strReturnedAuthStr, strDetails, DeviceDeployer.ExtractSetupToTemp(txtPath));
                 return;
             }
 
-            action(Resources.None, String.Format("{0}\n{1}", Resources.Unknown, Resources.Unknown), Resources.Unknown);
+            callback(Resources.None, String.Format("{0}\n{1}", Resources.Unknown, Resources.Unknown), Resources.Unknown);
         }
 
         private Boolean IsValidURI(String p)
@@ -317,7 +315,7 @@ namespace App.Downloads
                     break;
                 default:
                     MessageBox.Show("An unexpected error occured while deploying: " +
-                        code.ToString() + "", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        code.ToString(), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
             }
         }
@@ -330,7 +328,7 @@ namespace App.Downloads
             {
                 if (IsAdministrator())
                 {
-                    if ((int)btnAssociate.Tag == 0)
+                    if (iTag == 0)
                         RegisterFileType();
                     else
                         RemoveRegistration();
@@ -341,7 +339,7 @@ namespace App.Downloads
                     psi.UseShellExecute = true;
                     psi.WorkingDirectory = Environment.CurrentDirectory;
                     psi.FileName = Application.ExecutablePath;
-                    psi.Arguments = (int)btnAssociate.Tag == 0 ? "-" : "\"\"";
+                    psi.Arguments = iTag == 0 ? "-" : "\"\"";
                     psi.Verb = "runas";
                     try
                     {
@@ -443,11 +441,9 @@ namespace App.Downloads
         {
             System.Threading.Interlocked.Decrement(ref _BackgroundWorkerCount);
 
-            Action EnableDeployButton = null;
             if (_BackgroundWorkerCount >= 1) return;
             
-            btnHideOutput.Invoke((EnableDeployButton != null) ? EnableDeployButton :
-                (EnableDeployButton = new Action(async_Finished_AllOperations)));
+            btnHideOutput.Invoke(new Action(async_Finished_AllOperations));
         }
 
         private void cbxOutput_Updated(System.Text.StringBuilder sbOutput)
