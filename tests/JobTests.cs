@@ -67,12 +67,12 @@ namespace App.Tests
             {
                 Inspect(form, xap);
                 WaitFor(() => Find<Label>(form, "lblAuthor").Text == "Tester");
-                Assert.Equal("Demo\n1.0.0.0", Find<Label>(form, "lblLicense").Text);
+                Assert.Equal("Demo\n1.0.0.0", Find<Label>(form, "lblDetails").Text);
                 Assert.Equal(8, Find<PictureBox>(form, "pbIcon").Image.Width);
 
                 Inspect(form, other);
                 WaitFor(() => Find<Label>(form, "lblAuthor").Text == "None");
-                Assert.Equal("Unknown\nUnknown", Find<Label>(form, "lblLicense").Text);
+                Assert.Equal("Unknown\nUnknown", Find<Label>(form, "lblDetails").Text);
             }
         }
 

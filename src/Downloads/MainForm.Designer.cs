@@ -50,7 +50,7 @@ namespace App.Downloads
             this.btnAssociate = new System.Windows.Forms.Button();
             this.ofdXAP = new System.Windows.Forms.OpenFileDialog();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.lblLicense = new System.Windows.Forms.Label();
+            this.lblDetails = new System.Windows.Forms.Label();
             this.lblAuthor = new System.Windows.Forms.Label();
             this.lblProduct = new System.Windows.Forms.Label();
             this.igbxOutput = new System.Windows.Forms.GroupBox();
@@ -216,22 +216,22 @@ namespace App.Downloads
             // 
             this.panel1.BackColor = System.Drawing.Color.White;
             this.panel1.Controls.Add(this.lblProduct);
-            this.panel1.Controls.Add(this.lblLicense);
+            this.panel1.Controls.Add(this.lblDetails);
             this.panel1.Controls.Add(this.lblAuthor);
             this.panel1.Location = new System.Drawing.Point(1, -2);
             this.panel1.Name = "panel1";
             this.panel1.Size = new System.Drawing.Size(629, 88);
             this.panel1.TabIndex = 8;
             // 
-            // lblLicense
+            // lblDetails
             // 
-            this.lblLicense.AutoEllipsis = true;
-            this.lblLicense.BackColor = System.Drawing.Color.Transparent;
-            this.lblLicense.Font = new System.Drawing.Font("Microsoft Sans Serif", 7F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.lblLicense.Location = new System.Drawing.Point(92, 43);
-            this.lblLicense.Name = "lblLicense";
-            this.lblLicense.Size = new System.Drawing.Size(523, 35);
-            this.lblLicense.TabIndex = 12;
+            this.lblDetails.AutoEllipsis = true;
+            this.lblDetails.BackColor = System.Drawing.Color.Transparent;
+            this.lblDetails.Font = new System.Drawing.Font("Microsoft Sans Serif", 7F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblDetails.Location = new System.Drawing.Point(92, 43);
+            this.lblDetails.Name = "lblDetails";
+            this.lblDetails.Size = new System.Drawing.Size(523, 35);
+            this.lblDetails.TabIndex = 12;
             // 
             // lblAuthor
             // 
@@ -347,7 +347,7 @@ namespace App.Downloads
         private OpenFileDialog ofdXAP;
         private Panel panel1;
         private Label lblAuthor;
-        private Label lblLicense;
+        private Label lblDetails;
         private Label lblProduct;
         private Button btnBrowse;
         private TextBox txtPath;

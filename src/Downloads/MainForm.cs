@@ -136,7 +136,7 @@ namespace App.Downloads
                 {
                     txtPath.Modified = false;
                     lblAuthor.Text = "";
-                    lblLicense.Text = "";
+                    lblDetails.Text = "";
                     pbIcon.Image = Resources.Logo;
                     lblProduct.Visible = false;
                 }
@@ -414,18 +414,18 @@ namespace App.Downloads
         }
 
         private void InformationParsed(String author,
-            String license, String licPath)
+            String details, String iconPath)
         { this.Invoke(new Action<String, String, String>
-            (InformationParsed_OnMainThread), author, license, licPath); }
+            (InformationParsed_OnMainThread), author, details, iconPath); }
 
         private void InformationParsed_OnMainThread(String author,
-            String license, String licPath)
+            String details, String iconPath)
         {
             lblAuthor.Text = author;
-            lblLicense.Text = license;
+            lblDetails.Text = details;
                     
-            if (!String.IsNullOrEmpty(licPath))
-                pbIcon.Load(licPath);
+            if (!String.IsNullOrEmpty(iconPath))
+                pbIcon.Load(iconPath);
         }
 
         private void async_OutputUpdated(string s)
